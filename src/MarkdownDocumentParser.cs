@@ -110,7 +110,7 @@ namespace GalviZo.Lakewood.Extensions.MarkdownDocumentParser
             {
                 // Opens the file with its associated default application; a null process is
                 // reported as failure.
-                if (System.Diagnostics.Process.Start(document.AbsolutePath) == null)
+                if (System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(document.AbsolutePath) { UseShellExecute = true }) == null)
                 {
                     return false;
                 }
