@@ -7,6 +7,7 @@ using Markdig;
 using Markdig.Extensions;
 using Markdig.Renderers;
 using Markdig.Syntax;
+using Markdig.Syntax.Inlines;
 
 namespace GalviZo.Lakewood.Extensions.MarkdownDocumentParser
 {
@@ -82,15 +83,15 @@ namespace GalviZo.Lakewood.Extensions.MarkdownDocumentParser
                 }
 
                 // Only the first and last inline pieces are used; middle inline elements are left
-                // out of the title.
-                string openTitle = head.Inline.FirstChild.ToString(); 
-                string closeTitle = head.Inline.LastChild.ToString(); 
+                // out of the title. A heading with no text gets an empty title.
+                string openTitle = InlineText(head.Inline.FirstChild); 
+                string closeTitle = InlineText(head.Inline.LastChild); 
                 string outlineTitle = openTitle != closeTitle ? openTitle + closeTitle : openTitle;
 
                 IOutlineNode outlineNode = parentOutlineNode.AddChild(outlineTitle);
 
                 // Location records only the file, so Jump opens the file rather than a heading.
-                string xml = "<PhysicalLocation>\r\n  <Version>1</Version>\r\n  <FileName>" + document.AbsolutePath + "</FileName>\r\n</PhysicalLocation>";
+                string xml = "<PhysicalLocation>\r\n  <Version>1</Version>\r\n  <FileName>" + System.Security.SecurityElement.Escape(document.AbsolutePath) + "</FileName>\r\n</PhysicalLocation>";
                 outlineNode.PhysicalLocationXml = xml;
 
                 currentHeadingBlock = head;
@@ -117,6 +118,16 @@ namespace GalviZo.Lakewood.Extensions.MarkdownDocumentParser
             }
 
             return true;
+        }
+
+        // Text of an inline piece: emphasis and links give their inner text, code spans their code.
+        private static string InlineText(Inline inline)
+        {
+            if (inline is ContainerInline container)
+            {
+                return string.Concat(container.Select(InlineText));
+            }
+            return inline is CodeInline code ? code.Content : inline?.ToString() ?? "";
         }
     }
 }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Xml.Linq;
 using LightningReview.ExtensionFramework;
 using Xunit;
 
@@ -18,7 +19,7 @@ namespace GalviZo.Lakewood.Extensions.MarkdownDocumentParser.Tests
 
         private static Document Parse(string markdown)
         {
-            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".md");
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + "&.md");
             File.WriteAllText(path, markdown);
             Document document = new Document(path);
             Assert.True(ActivatedParser().Parse(document));
@@ -49,13 +50,13 @@ namespace GalviZo.Lakewood.Extensions.MarkdownDocumentParser.Tests
         {
             Document document = Parse("# Title\n## A\n### A1\n#### A1a\n## B\n#### B1\n### B2\n## C\n");
             Assert.Equal("A(A1(A1a)),B(B1,B2),C", Tree(document.OutlineTree));
-            Assert.All(All(document.OutlineTree), n => Assert.Contains("<FileName>" + document.AbsolutePath + "</FileName>", n.PhysicalLocationXml));
+            Assert.All(All(document.OutlineTree), n => Assert.Equal(document.AbsolutePath, XElement.Parse(n.PhysicalLocationXml).Element("FileName").Value));
         }
 
         [Fact]
         public void ParseKeepsSeveralLevelOneHeadingsAtRoot()
         {
-            Assert.Equal("X(X1),Y(Y1)", Tree(Parse("# X\n## X1\n# Y\n## Y1\n").OutlineTree));
+            Assert.Equal("X(X1),Y(Y1,)", Tree(Parse("# X\n## `X1`\n# **Y**\n## Y1\n##\n").OutlineTree));
         }
 
         [Fact]
