@@ -91,8 +91,7 @@ namespace GalviZo.Lakewood.Extensions.MarkdownDocumentParser
                 IOutlineNode outlineNode = parentOutlineNode.AddChild(outlineTitle);
 
                 // Location records only the file, so Jump opens the file rather than a heading.
-                string xml = "<PhysicalLocation>\r\n  <Version>1</Version>\r\n  <FileName>" + System.Security.SecurityElement.Escape(document.AbsolutePath) + "</FileName>\r\n</PhysicalLocation>";
-                outlineNode.PhysicalLocationXml = xml;
+                outlineNode.PhysicalLocationXml = "<PhysicalLocation>\r\n  <Version>1</Version>\r\n  <FileName>" + System.Security.SecurityElement.Escape(document.AbsolutePath) + "</FileName>\r\n</PhysicalLocation>";
 
                 currentHeadingBlock = head;
                 currentOutlineNode = outlineNode;
