@@ -24,7 +24,7 @@ namespace GalviZo.Lakewood.Extensions.MarkdownDocumentParser
 
         public override bool Parse(IDocument document)
         {
-            List<HeadingBlock> headingModels = Markdown.Parse(File.ReadAllText(document.AbsolutePath)).Descendants<HeadingBlock>().ToList();
+            List<HeadingBlock> headingBlocks = Markdown.Parse(File.ReadAllText(document.AbsolutePath)).Descendants<HeadingBlock>().ToList();
             Stack<IOutlineNode> outlineNodeStack = new Stack<IOutlineNode>();
             Stack<HeadingBlock> headingBlockStack = new Stack<HeadingBlock>();
             HeadingBlock currentHeadingBlock = null;
@@ -33,9 +33,9 @@ namespace GalviZo.Lakewood.Extensions.MarkdownDocumentParser
             IOutlineNode parentOutlineNode = null;
             outlineNodeStack.Push(document.OutlineTree);
 
-            int levelOneHeadingCount = headingModels.Count(h => h.Level == 1);
+            int levelOneHeadingCount = headingBlocks.Count(h => h.Level == 1);
 
-            foreach (HeadingBlock head in headingModels)
+            foreach (HeadingBlock head in headingBlocks)
             {
                 // 見出しレベル1が1つだけの場合はスキップ
                 if (head.Level == 1 && levelOneHeadingCount <= 1)
